@@ -1,0 +1,19 @@
+using SELBERO.PF.OqtOmt;
+using SELBERO.PF.OqtOmt.Dtm;
+using SELBERO.PF.OqtOmt.FormUI;
+using SELBERO.PF.OqtOmt.General;
+using SELBERO.PF.OqtOmt.LinkParameters;
+
+using C1.Win.C1FlexGrid;
+
+namespace SELBERO.PF.OqtOmt.DeviceDescription
+{
+	/// <summary>
+	/// Output kind of the sensor. Switch is 0, so a default-initialized value reads as Switch.
+	/// </summary>
+	public enum enumOutputKind
+	{
+		Switch = 0x0,
+		Analog = 0x1
+	}
+}
