@@ -1,10 +1,7 @@
 using SELBERO.PF.OqtOmt;
 using SELBERO.PF.OqtOmt.Dtm;
-using SELBERO.PF.OqtOmt.FormUI;
 using SELBERO.PF.OqtOmt.General;
-using SELBERO.PF.OqtOmt.LinkParameters;
 
-using C1.Win.C1FlexGrid;
 
 namespace SELBERO.PF.OqtOmt.DeviceDescription
 {

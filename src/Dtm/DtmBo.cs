@@ -74,7 +74,7 @@ namespace SELBERO.PF.OqtOmt.Dtm
             }
             // VarEvents receives only the newest entry's serialization, not the whole log. The
             // full log is rebuilt newest-first only in OnActiveXChange.
-            GetObject(CWBaseDefinitions.DATASET.CLIENT, (int)VAR.VarEvents).Value = _event.Serialize();
+            GetObject(CWBaseDefinitions.DATASET.CLIENT, (int)VAR.VarEventListHistory).Value = _event.Serialize();
         }
 
         /// <summary>
@@ -216,18 +216,18 @@ namespace SELBERO.PF.OqtOmt.Dtm
                 m_RangeMin = ekekDevDesc.RangeMin;
                 m_OutputType = ekekDevDesc.OutputType;
 
-                AddObjectInt((int)VAR.DevicePartNumber, devdesc.DeviceName, "", PERSISTENT.Volatile,
+                AddObjectInt((int)VAR.VarDeviceName, devdesc.DeviceName, "", PERSISTENT.Volatile,
                     true, null, enumReadOnlyHandling.ReadOnlyUI, false);
-                AddObjectInt((int)VAR.DeviceImage, devdesc.DevicePicture, "", PERSISTENT.Volatile);
+                AddObjectInt((int)VAR.PictureDeviceLogo, devdesc.DevicePicture, "", PERSISTENT.Volatile);
                 AddObjectInt((int)VAR.DeviceIOLinkIcon, Path.Combine(DataPath, "IOLINK.PNG"), "", PERSISTENT.Volatile);
 
-                AddObjectInt((int)VAR.ConstMaxRange, ekekDevDesc.RangeMax, "", PERSISTENT.Volatile);
-                AddObjectInt((int)VAR.ConstMinRange, ekekDevDesc.RangeMin, "", PERSISTENT.Volatile);
-                AddObjectInt((int)VAR.ConstSpOffsetMax, ekekDevDesc.SPOffsetMax, "", PERSISTENT.Volatile);
-                AddObjectInt((int)VAR.ConstSpOffsetMin, ekekDevDesc.SPOffsetMin, "", PERSISTENT.Volatile);
-                AddObjectInt((int)VAR.ConstResFactor, ekekDevDesc.ResolutionFactor, "", PERSISTENT.Volatile);
-                AddObjectInt((int)VAR.ConstDeviceType, ekekDevDesc.DeviceType, "", PERSISTENT.Volatile);
-                AddObjectInt((int)VAR.ConstOutputType, ekekDevDesc.OutputType.ToString(), "", PERSISTENT.Volatile);
+                AddObjectInt((int)VAR.VarRangeMax, ekekDevDesc.RangeMax, "", PERSISTENT.Volatile);
+                AddObjectInt((int)VAR.VarRangeMin, ekekDevDesc.RangeMin, "", PERSISTENT.Volatile);
+                AddObjectInt((int)VAR.VarSPOffsetMax, ekekDevDesc.SPOffsetMax, "", PERSISTENT.Volatile);
+                AddObjectInt((int)VAR.VarSPOffsetMin, ekekDevDesc.SPOffsetMin, "", PERSISTENT.Volatile);
+                AddObjectInt((int)VAR.VarResolutionFactor, ekekDevDesc.ResolutionFactor, "", PERSISTENT.Volatile);
+                AddObjectInt((int)VAR.VarDeviceType, ekekDevDesc.DeviceType, "", PERSISTENT.Volatile);
+                AddObjectInt((int)VAR.VarOutputKind, ekekDevDesc.OutputType.ToString(), "", PERSISTENT.Volatile);
 
                 AddObjectInt((int)VAR.CmdUploadSingleValue, "", "", PERSISTENT.Nonvolatile,
                     true, null, enumReadOnlyHandling.Parameter, false, false, null, enumExtensionVariable.NoExport);
@@ -241,17 +241,17 @@ namespace SELBERO.PF.OqtOmt.Dtm
 
                 AddObjectInt((int)VAR.CmdBtnRefresh, 1, "", PERSISTENT.Nonvolatile,
                     true, null, enumReadOnlyHandling.Parameter, true, false, null);
-                AddObjectInt((int)VAR.BtnPerformUploadClientView, 1, "", PERSISTENT.Nonvolatile,
+                AddObjectInt((int)VAR.ButtonUpload, 1, "", PERSISTENT.Nonvolatile,
                     true, null, enumReadOnlyHandling.ReadOnlyConfig, true, false, null);
-                AddObjectInt((int)VAR.BtnPerformDownloadClientView, 1, "", PERSISTENT.Nonvolatile,
+                AddObjectInt((int)VAR.ButtonDownload, 1, "", PERSISTENT.Nonvolatile,
                     true, null, enumReadOnlyHandling.ReadOnlyConfig, true, false, null);
-                AddObjectInt((int)VAR.CmdUploadDeviceObject, 1, "", PERSISTENT.Nonvolatile,
+                AddObjectInt((int)VAR.ButtonSaveData, 1, "", PERSISTENT.Nonvolatile,
                     true, null, enumReadOnlyHandling.Parameter, true, false, null);
-                AddObjectInt((int)VAR.CmdDownloadDeviceObject, 1, "", PERSISTENT.Nonvolatile,
+                AddObjectInt((int)VAR.ButtonLoadData, 1, "", PERSISTENT.Nonvolatile,
                     true, null, enumReadOnlyHandling.Parameter, true, false, null);
                 AddObjectInt((int)VAR.CmdBtnPrint, 1, "", PERSISTENT.Nonvolatile,
                     true, null, enumReadOnlyHandling.ReadOnlyUI, true, false, null);
-                AddObjectInt((int)VAR.CmdBtnClearEventLog, 1, "", PERSISTENT.Nonvolatile,
+                AddObjectInt((int)VAR.ButtonEventClear, 1, "", PERSISTENT.Nonvolatile,
                     true, null, enumReadOnlyHandling.Parameter, true, false, null);
 
                 AddObjectInt((int)VAR.ValValidationMessage, "", "", PERSISTENT.Volatile);
@@ -279,9 +279,9 @@ namespace SELBERO.PF.OqtOmt.Dtm
                 AddObjectInt((int)VAR.VarApplicationTag, "-/- ", "", PERSISTENT.Nonvolatile,
                     true, null, true);
 
-                AddObjectInt((int)VAR.VarMeasurementString, "-/-", "", PERSISTENT.Volatile,
+                AddObjectInt((int)VAR.VarDistanceText, "-/-", "", PERSISTENT.Volatile,
                     true, null, enumReadOnlyHandling.ReadOnlyUI, false, false, "-/-");
-                AddObjectInt((int)VAR.VarMeasurementValue, 0.0f, "mm", PERSISTENT.Volatile,
+                AddObjectInt((int)VAR.VarDistance, 0.0f, "mm", PERSISTENT.Volatile,
                     true, null, true);
 
                 // The analog output variables and commands exist only for analog devices. Any code
@@ -291,10 +291,10 @@ namespace SELBERO.PF.OqtOmt.Dtm
                 {
                     AddObjectInt((int)VAR.MenuParameterAnalogOutput, "", "", PERSISTENT.Volatile);
 
-                    AddObjectInt((int)VAR.VarSensorRangeAnalog, 0, "", PERSISTENT.Volatile,
+                    AddObjectInt((int)VAR.ButtonTeachSetPointAnalog1, 0, "", PERSISTENT.Volatile,
                      true, null, enumReadOnlyHandling.ReadOnlyConfig, false);
 
-                    AddObjectInt((int)VAR.VarMinRangeAnalog, 0, "", PERSISTENT.Volatile,
+                    AddObjectInt((int)VAR.ButtonTeachSetPointAnalog2, 0, "", PERSISTENT.Volatile,
                      true, null, enumReadOnlyHandling.ReadOnlyConfig, false);
 
                     AddObjectInt((int)VAR.VarAnalogMode, 0, "", PERSISTENT.Nonvolatile,
@@ -315,9 +315,9 @@ namespace SELBERO.PF.OqtOmt.Dtm
 
                 AddObjectInt((int)VAR.MenuParameterSwitchingSignal1, "", "", PERSISTENT.Volatile);
 
-                AddObjectInt((int)VAR.VarSensorRange, 0, "", PERSISTENT.Volatile,
+                AddObjectInt((int)VAR.ButtonTeachSetPoint11, 0, "", PERSISTENT.Volatile,
                      true, null, enumReadOnlyHandling.ReadOnlyConfig, false);
-                AddObjectInt((int)VAR.VarNO_SensorRange, 0, "", PERSISTENT.Volatile,
+                AddObjectInt((int)VAR.ButtonTeachSetPoint21, 0, "", PERSISTENT.Volatile,
                      true, null, enumReadOnlyHandling.ReadOnlyConfig, false);
 
                 enumSwHandler = AddObjectInt((int)VAR.VarSwitchMode1, 0, "", PERSISTENT.Nonvolatile,
@@ -349,9 +349,9 @@ namespace SELBERO.PF.OqtOmt.Dtm
 
                 AddObjectInt((int)VAR.MenuParameterSwitchingSignal2, "", "", PERSISTENT.Volatile);
 
-                AddObjectInt((int)VAR.VarMinRange1, 0, "", PERSISTENT.Volatile,
+                AddObjectInt((int)VAR.ButtonTeachSetPoint12, 0, "", PERSISTENT.Volatile,
                      true, null, enumReadOnlyHandling.ReadOnlyConfig, false);
-                AddObjectInt((int)VAR.VarNO_MinRange1, 0, "", PERSISTENT.Volatile,
+                AddObjectInt((int)VAR.ButtonTeachSetPoint22, 0, "", PERSISTENT.Volatile,
                      true, null, enumReadOnlyHandling.ReadOnlyConfig, false);
 
                 enumSwHandler = AddObjectInt((int)VAR.VarSwitchMode2, 0, "", PERSISTENT.Nonvolatile,
@@ -380,7 +380,7 @@ namespace SELBERO.PF.OqtOmt.Dtm
 
                 AddObjectInt((int)VAR.MenuParameterAdvancedConfiguration, "", "", PERSISTENT.Volatile);
 
-                AddObjectInt((int)VAR.DirectParam_2_3DEVICE_CONTROL0, 0, "", PERSISTENT.Nonvolatile,
+                AddObjectInt((int)VAR.VarLocalControl, 0, "", PERSISTENT.Nonvolatile,
                     true, OnDirectVariableChanged, enumReadOnlyHandling.ReadOnlyConfig, true, false, 0);
 
                 AddObjectInt((int)VAR.VarHysteresis1, 0, "", PERSISTENT.Nonvolatile,
@@ -481,19 +481,19 @@ namespace SELBERO.PF.OqtOmt.Dtm
                 AddObjectInt((int)VAR.VarPRSensorEvents, 0, "", PERSISTENT.Volatile,
                     true, null, enumReadOnlyHandling.ReadOnlyUI, false, false, 0);
 
-                AddObjectInt((int)VAR.LabelEventLog, "", "", PERSISTENT.Volatile);
+                AddObjectInt((int)VAR.LabelEventHistory, "", "", PERSISTENT.Volatile);
 
-                AddObjectInt((int)VAR.VarEvents, "", "", PERSISTENT.Volatile);
+                AddObjectInt((int)VAR.VarEventListHistory, "", "", PERSISTENT.Volatile);
 
-                AddObjectInt((int)VAR.VarActiveEvents, "", "", PERSISTENT.Volatile, 
+                AddObjectInt((int)VAR.VarEventListActive, "", "", PERSISTENT.Volatile, 
                     true, null, enumReadOnlyHandling.ReadOnlyUI, false, false, "");
 
                 ((IoLinkDeviceComm)CommModule).IoLinkEventListChanged += new EventHandler<EventArgsIoLinkEventData>(DtmBo_IoLinkEventListChanged);
 
-                AddObjectInt((int)VAR.VarPDIn, "", "", PERSISTENT.Volatile,
+                AddObjectInt((int)VAR.VarProcessDataInput, "", "", PERSISTENT.Volatile,
                     true, null, enumReadOnlyHandling.ReadOnlyUI, false, false, "");
 
-                AddObjectInt((int)VAR.VarPDOut, "", "", PERSISTENT.Volatile,
+                AddObjectInt((int)VAR.VarProcessDataOutput, "", "", PERSISTENT.Volatile,
                     true, null, enumReadOnlyHandling.Parameter, false, false, "");
 
                 AddObjectInt((int)VAR.LabelProcessData, "", "", PERSISTENT.Volatile);
@@ -546,21 +546,21 @@ namespace SELBERO.PF.OqtOmt.Dtm
 
                 AddObjectInt((int)VAR.LabelSwitchPointFlags, "", "", PERSISTENT.Volatile);
 
-                AddObjectInt((int)VAR.CmdBtnRestoreFactorySettings, 0, "", PERSISTENT.Volatile,
+                AddObjectInt((int)VAR.ButtonRestoreFactorySettings, 0, "", PERSISTENT.Volatile,
                     true, null, enumReadOnlyHandling.ReadOnlyConfig, false, false, -1);
 
-                AddObjectInt((int)VAR.DirectParam_2_3INDICATION_CONTROL, 0, "", PERSISTENT.Volatile,
+                AddObjectInt((int)VAR.VarLocatorIndication, 0, "", PERSISTENT.Volatile,
                     true, OnDirectVariableChanged, enumReadOnlyHandling.ReadOnlyConfig, false, false, 0);
 
-                AddObjectInt((int)VAR.DirectParam_2_3INDICATION_CONTROL1, 0, "", PERSISTENT.Volatile,
+                AddObjectInt((int)VAR.VarDeviceControl, 0, "", PERSISTENT.Volatile,
                     true, OnDirectVariableChanged, enumReadOnlyHandling.ReadOnlyConfig, false, false, 0);
 
-                AddObjectInt((int)VAR.LabelDeviceCharacteristics, "", "", PERSISTENT.Volatile);
+                AddObjectInt((int)VAR.LabelDeviceCharacteristic, "", "", PERSISTENT.Volatile);
 
-                AddObjectInt((int)VAR.VarMeasuringRangeMin, "-/-", "mm", PERSISTENT.Volatile,
+                AddObjectInt((int)VAR.VarSensingRangeMin, "-/-", "mm", PERSISTENT.Volatile,
                     true, null, enumReadOnlyHandling.ReadOnlyUI, false, false, "-/-");
 
-                AddObjectInt((int)VAR.VarMeasuringRangeMax, "-/-", "mm", PERSISTENT.Volatile,
+                AddObjectInt((int)VAR.VarSensingRangeMax, "-/-", "mm", PERSISTENT.Volatile,
                     true, null, enumReadOnlyHandling.ReadOnlyUI, false, false, "-/-");
 
                 AddObjectInt((int)VAR.VarEventEmitterOff, -1, "", PERSISTENT.Volatile,
@@ -613,9 +613,9 @@ namespace SELBERO.PF.OqtOmt.Dtm
                 AddObjectInt((int)VAR.VarDqOutput1, "-/-", "bit", PERSISTENT.Volatile,
                     true, null, enumReadOnlyHandling.ReadOnlyUI, false, false, "-/-");
 
-                AddObjectInt((int)VAR.VarSoftwareVersionDtm, "1.0.0.3", "", PERSISTENT.Volatile);
+                AddObjectInt((int)VAR.VarDtmVersion, "1.0.0.3", "", PERSISTENT.Volatile);
 
-                AddObjectInt((int)VAR.VarCompiledOn, DtmVersion.CDEV_DATE.ToShortDateString(), "", PERSISTENT.Volatile);
+                AddObjectInt((int)VAR.VarDtmBuildDate, DtmVersion.CDEV_DATE.ToShortDateString(), "", PERSISTENT.Volatile);
 
                 // This must run after all variables above are registered, because the handlers
                 // look them up by id.
@@ -626,7 +626,7 @@ namespace SELBERO.PF.OqtOmt.Dtm
                 // temperature and DI events every 100 ms. The resolution factor is passed in to
                 // scale the raw measurement.
                 cmd1 = new IoLinkCmdBulkData(this, 237, ekekDevDesc.ResolutionFactor,
-                    (byte)VAR.VarMeasurementValue, (byte)VAR.VarMeasurementString,
+                    (byte)VAR.VarDistance, (byte)VAR.VarDistanceText,
                     (byte)VAR.VarOperationHoursLowWord, (byte)VAR.VarOperationHoursHighWord,
                     (byte)VAR.VarTemperatureMin, (byte)VAR.VarTemperatureMax,
                     (byte)VAR.VarTemperatureFlags, (byte)VAR.VarTemperatureCurrent,
@@ -638,12 +638,12 @@ namespace SELBERO.PF.OqtOmt.Dtm
                 AddCyclicDataReader(new CyclicCmdReader(DTMModule, cmd1, 100));
 
                 cmd1 = new IoLinkCmdProcessData(this, CWIoLinkCommunication.enumIOLinkDirection.Input,
-                    (byte)VAR.VarPDIn);
+                    (byte)VAR.VarProcessDataInput);
                 AddCmd(cmd1, false, false, false);
                 AddCyclicDataReader(new CyclicCmdReader(DTMModule, cmd1, 100));
 
                 cmd1 = new IoLinkCmdProcessData(this, CWIoLinkCommunication.enumIOLinkDirection.Output,
-                    (byte)VAR.VarPDOut);
+                    (byte)VAR.VarProcessDataOutput);
                 AddCmd(cmd1, false, false, false);
                 AddCyclicDataReader(new CyclicCmdReader(DTMModule, cmd1, 100));
                 
@@ -697,14 +697,14 @@ namespace SELBERO.PF.OqtOmt.Dtm
                 }
                 // The device control and indication commands are excluded from the second flag.
                 // They are written directly from WriteGUIValue as soon as the UI value changes.
-                AddCmd(new IoLinkCmdByte(this, 0x007E, (byte)VAR.DirectParam_2_3DEVICE_CONTROL0), true, false, true);
+                AddCmd(new IoLinkCmdByte(this, 0x007E, (byte)VAR.VarLocalControl), true, false, true);
                 
                 // The indication commands are kept in fields so WriteGUIValue can build their
                 // write transactions without a lookup.
-                m_CmdLocatorIndication = new IoLinkCmdByte(this, 0x007F, (byte)VAR.DirectParam_2_3INDICATION_CONTROL);
+                m_CmdLocatorIndication = new IoLinkCmdByte(this, 0x007F, (byte)VAR.VarLocatorIndication);
                 AddCmd(m_CmdLocatorIndication, true,false, true);
 
-                m_CmdDeviceControl = new IoLinkCmdByte(this, 0x007D, (byte)VAR.DirectParam_2_3INDICATION_CONTROL1);
+                m_CmdDeviceControl = new IoLinkCmdByte(this, 0x007D, (byte)VAR.VarDeviceControl);
                 AddCmd(m_CmdDeviceControl, true,false, true);
 
                 AddCmd(new IoLinkCmdBitEnumerated2Byte(this, 0x000C, -1, -1, (byte)VAR.VarLocalParameterization, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, false), true, true, true);
@@ -726,7 +726,7 @@ namespace SELBERO.PF.OqtOmt.Dtm
                 AddCmd(cmd1, false, false, true);
                 AddCyclicDataReader(new CyclicCmdReader(DTMModule, cmd1, 1000));
 
-                AddCmd(new IoLinkCmdDeviceCharacteristics(this, 0xE8, ekekDevDesc.ResolutionFactor, (byte)VAR.VarMeasuringRangeMax, (byte)VAR.VarMeasuringRangeMin, (byte)VAR.VarAnalogOutputCurrent), false, false, true);
+                AddCmd(new IoLinkCmdDeviceCharacteristics(this, 0xE8, ekekDevDesc.ResolutionFactor, (byte)VAR.VarSensingRangeMax, (byte)VAR.VarSensingRangeMin, (byte)VAR.VarAnalogOutputCurrent), false, false, true);
 
                 cmd1 = new IoLinkCmdBitEnumerated1Byte((this), 0x00EE, (byte)VAR.VarSensorEvents, (byte)VAR.VarPRSensorEvents, -1, -1, -1, -1, -1, -1, false);
                 AddCmd(cmd1, false, false, true);
@@ -918,23 +918,23 @@ namespace SELBERO.PF.OqtOmt.Dtm
 
                 switch (ObjectId)
                 {
-                    case (int)VAR.BtnPerformUploadClientView:
+                    case (int)VAR.ButtonUpload:
                         {
                             CommModule.PerformUpload();
                             break;
                         }
-                    case (int)VAR.BtnPerformDownloadClientView:
+                    case (int)VAR.ButtonDownload:
                         {
                             CommModule.PerformDownload();
                             break;
                         }
-                    case (int)VAR.CmdUploadDeviceObject:
+                    case (int)VAR.ButtonSaveData:
                         {
                             ExportImportDeviceData ExpData = new ExportImportDeviceData(Tracer, this);
                             ExpData.ExportToFile("");
                             break;
                         }
-                    case (int)VAR.CmdDownloadDeviceObject:
+                    case (int)VAR.ButtonLoadData:
                         {
                             ExportImportDeviceData ImpData = new ExportImportDeviceData(Tracer, this);
                             ImpData.ImportFromFile("","","");
@@ -958,9 +958,9 @@ namespace SELBERO.PF.OqtOmt.Dtm
                     // measurement is validated against the target set point's limits, and is
                     // downloaded only if valid. An out-of-range reading leaves the set point
                     // untouched.
-                    case (int)VAR.VarSensorRange:
+                    case (int)VAR.ButtonTeachSetPoint11:
                         {
-                            object myobj = GetObject(CWBaseDefinitions.DATASET.DEVICE, (int)VAR.VarMeasurementValue).Value;
+                            object myobj = GetObject(CWBaseDefinitions.DATASET.DEVICE, (int)VAR.VarDistance).Value;
                             bool invalid = false;
                             if (!Validator.ValidateValue((int)VAR.VarSetPoint11, ref myobj, ref invalid, true, null))
                             {
@@ -972,9 +972,9 @@ namespace SELBERO.PF.OqtOmt.Dtm
 
                             break;
                         }
-                    case (int)VAR.VarNO_SensorRange:
+                    case (int)VAR.ButtonTeachSetPoint21:
                         {
-                            object myobj = GetObject(CWBaseDefinitions.DATASET.DEVICE, (int)VAR.VarMeasurementValue).Value;
+                            object myobj = GetObject(CWBaseDefinitions.DATASET.DEVICE, (int)VAR.VarDistance).Value;
                             bool invalid = false;
                             if (!Validator.ValidateValue((int)VAR.VarSetPoint21, ref myobj, ref invalid, true, null))
                             {
@@ -986,9 +986,9 @@ namespace SELBERO.PF.OqtOmt.Dtm
 
                             break;
                         }
-                    case (int)VAR.VarMinRange1:
+                    case (int)VAR.ButtonTeachSetPoint12:
                         {
-                            object myobj = GetObject(CWBaseDefinitions.DATASET.DEVICE, (int)VAR.VarMeasurementValue).Value;
+                            object myobj = GetObject(CWBaseDefinitions.DATASET.DEVICE, (int)VAR.VarDistance).Value;
                             bool invalid = false;
                             if (!Validator.ValidateValue((int)VAR.VarSetPoint12, ref myobj, ref invalid, true, null))
                             {
@@ -1000,9 +1000,9 @@ namespace SELBERO.PF.OqtOmt.Dtm
 
                             break;
                         }
-                    case (int)VAR.VarNO_MinRange1:
+                    case (int)VAR.ButtonTeachSetPoint22:
                         {
-                            object myobj = GetObject(CWBaseDefinitions.DATASET.DEVICE, (int)VAR.VarMeasurementValue).Value;
+                            object myobj = GetObject(CWBaseDefinitions.DATASET.DEVICE, (int)VAR.VarDistance).Value;
                             bool invalid = false;
                             if (!Validator.ValidateValue((int)VAR.VarSetPoint22, ref myobj, ref invalid, true, null))
                             {
@@ -1015,9 +1015,9 @@ namespace SELBERO.PF.OqtOmt.Dtm
                             break;
                         }
 
-                    case (int)VAR.VarSensorRangeAnalog:
+                    case (int)VAR.ButtonTeachSetPointAnalog1:
                         {
-                            object myobj = GetObject(CWBaseDefinitions.DATASET.DEVICE, (int)VAR.VarMeasurementValue).Value;
+                            object myobj = GetObject(CWBaseDefinitions.DATASET.DEVICE, (int)VAR.VarDistance).Value;
                             bool invalid = false;
                             if (!Validator.ValidateValue((int)VAR.VarSetPointAnalog1, ref myobj, ref invalid, true, null))
                             {
@@ -1029,9 +1029,9 @@ namespace SELBERO.PF.OqtOmt.Dtm
 
                             break;
                         }
-                    case (int)VAR.VarMinRangeAnalog:
+                    case (int)VAR.ButtonTeachSetPointAnalog2:
                         {
-                            object myobj = GetObject(CWBaseDefinitions.DATASET.DEVICE, (int)VAR.VarMeasurementValue).Value;
+                            object myobj = GetObject(CWBaseDefinitions.DATASET.DEVICE, (int)VAR.VarDistance).Value;
                             bool invalid = false;
                             if (!Validator.ValidateValue((int)VAR.VarSetPointAnalog2, ref myobj, ref invalid, true, null))
                             {
@@ -1046,7 +1046,7 @@ namespace SELBERO.PF.OqtOmt.Dtm
 
                     // Factory reset writes the single byte 130 to index 2, but only after the user
                     // answers Yes. Its result is handled in OnTransactionResponse.
-                    case (int)VAR.CmdBtnRestoreFactorySettings:
+                    case (int)VAR.ButtonRestoreFactorySettings:
                         _temp = GetLangStringMsg("MsgRestoreFactorySettings", "");
 
                         if(DTMModule.Dialog.FdtMessageBox(_temp, MSGBOXTYPE.MSGBOX_QUESTION, MSGBOXBTNGROUP.MSGBOXBTN_YESNO, MSGBOXBTN.MSGBOXBTN_NO) == MSGBOXBTN.MSGBOXBTN_YES)
@@ -1061,28 +1061,28 @@ namespace SELBERO.PF.OqtOmt.Dtm
                         break;
                     // The UI string is converted to bytes and written as output process data
                     // immediately, without going through the variable download path.
-                    case (int)VAR.VarPDOut:
+                    case (int)VAR.VarProcessDataOutput:
                         {
                             ((DtmComm)CommModule).TransactionRequest(IOLinkWriteOutputProcessDataInfo.MakeWriteTransaction(
                                 CommModule.CommunicationReference, true, ToolFunctions.ConvertStringToByteArray(Value.ToString())), this);
                             break;
                         }
-                    case (int)VAR.DirectParam_2_3INDICATION_CONTROL:
+                    case (int)VAR.VarLocatorIndication:
                         {
                             ((DtmComm)CommModule).TransactionRequest(m_CmdLocatorIndication.GetWriteTransaction(
                                 CommModule.CommunicationReference), this);
                             break;
                         }
-                    case (int)VAR.DirectParam_2_3INDICATION_CONTROL1:
+                    case (int)VAR.VarDeviceControl:
                         {
                             ((DtmComm)CommModule).TransactionRequest(m_CmdDeviceControl.GetWriteTransaction(
                                 CommModule.CommunicationReference), this);
                             break;
                         }
-                    case (int)VAR.DirectParam_2_3DEVICE_CONTROL0:
+                    case (int)VAR.VarLocalControl:
                         {
                             ((DtmComm)CommModule).TransactionRequest(
-                                GetCmd((int)VAR.DirectParam_2_3DEVICE_CONTROL0).GetWriteTransaction(CommModule.CommunicationReference), this);
+                                GetCmd((int)VAR.VarLocalControl).GetWriteTransaction(CommModule.CommunicationReference), this);
                             break;
                         }
                     case (int)VAR.ValFlagNewDevice:
@@ -1092,7 +1092,7 @@ namespace SELBERO.PF.OqtOmt.Dtm
                             ResetAllValuesToDefault("MsgResetDtmToDefaults");
                             break;
                         }
-                    case (int)VAR.CmdBtnClearEventLog:
+                    case (int)VAR.ButtonEventClear:
                         {
                             lock (m_LockObject)
                             {
@@ -1100,7 +1100,7 @@ namespace SELBERO.PF.OqtOmt.Dtm
                             }
                             // VarEvents is cleared together with the history so the log view does
                             // not show removed entries.
-                            GetObject(CWBaseDefinitions.DATASET.CLIENT, (int)VAR.VarEvents).Value = "";
+                            GetObject(CWBaseDefinitions.DATASET.CLIENT, (int)VAR.VarEventListHistory).Value = "";
                             break;
                         }
                 }
@@ -1251,7 +1251,7 @@ namespace SELBERO.PF.OqtOmt.Dtm
                     _sb.Append(_event.Value.Serialize() + "\n");
                 }
             }
-            GetObject(CWBaseDefinitions.DATASET.CLIENT, (int)VAR.VarActiveEvents).Value = _sb.ToString();
+            GetObject(CWBaseDefinitions.DATASET.CLIENT, (int)VAR.VarEventListActive).Value = _sb.ToString();
         }
 
         /// <summary>
@@ -1511,7 +1511,7 @@ namespace SELBERO.PF.OqtOmt.Dtm
                                     _sb.Append(m_EventHistoryList[i].Serialize());
                                 }
                             }
-                            GetObject(CWBaseDefinitions.DATASET.CLIENT, (int)VAR.VarEvents).Value = _sb.ToString();
+                            GetObject(CWBaseDefinitions.DATASET.CLIENT, (int)VAR.VarEventListHistory).Value = _sb.ToString();
                         }
                         break;
                     }

@@ -1,17 +1,7 @@
 using System.Windows.Forms;
 
-using SELBERO.PF.OqtOmt.FormUI;
-using SELBERO.PF.OqtOmt.LinkParameters;
 using SELBERO.PF.OqtOmt.General;
 using SELBERO.PF.OqtOmt.DeviceDescription;
-
-using C1.Win.C1FlexGrid;
-using TurckBanner.ComponentWorX;
-using TurckBanner.PACTware;
-using TurckBanner.PACTware.BaseSDKControl.Controls;
-using TurckBanner.PACTware.BaseSDKControl;
-using TurckBanner.FDT;
-using TurckBanner.Xml;
 
 namespace SELBERO.PF.OqtOmt.Dtm
 {
@@ -38,7 +28,7 @@ namespace SELBERO.PF.OqtOmt.Dtm
 
 	/// <summary>
 	/// Identifiers for user-interface variables, menus, labels and buttons. Every member has an
-	/// explicit, unique value from 1 to 208, so inserting a member means picking an unused number,
+	/// explicit, unique value from 1 to 258, so inserting a member means picking an unused number,
 	/// not shifting the rest.
 	/// </summary>
 	enum VAR
@@ -344,7 +334,61 @@ namespace SELBERO.PF.OqtOmt.Dtm
 		LabelDeviceValue = 205,
 		LabelDTMValue = 206,
 		ButtonDeviceValue = 207,
-		ButtonDTMValue = 208
+		ButtonDTMValue = 208,
+
+		// - Values read from the device (commands take them as byte, so they stay up to 255) -----
+		BitfieldPRDataComplemented = 209,
+		BitfieldPRTime = 210,
+		VarAnalogOutputCurrent = 211,
+		VarApplicationFW = 212,
+		VarBaseFW = 213,
+		VarBatteryAlert = 214,
+		VarDIEvents = 215,
+		VarOperationHoursHighWord = 216,
+		VarOperationHoursLowWord = 217,
+		VarPRSensorEvents = 218,
+		VarSensorEvents = 219,
+		VarTemperatureCurrent = 220,
+		VarTemperatureFlags = 221,
+		VarTemperatureMax = 222,
+		VarTemperatureMin = 223,
+
+		// - Further variables, labels, flags and commands of the business object -----
+		CmdBtnPrint = 224,
+		CmdBtnRefresh = 225,
+		CmdDownloadSingleValue = 226,
+		CmdUploadSingleValue = 227,
+		DeviceIOLinkIcon = 228,
+		LabelIdParameter = 229,
+		LabelProcessData = 230,
+		LabelProcessDataBits = 231,
+		LabelSensorSettings = 232,
+		LabelSwitchPointFlags = 233,
+		LabelSwitchingState = 234,
+		LabelTemperature = 235,
+		ValFlagAnalogModeChanged = 236,
+		ValFlagMeasurementModeChanged = 237,
+		ValFlagNewData = 238,
+		ValFlagNewDevice = 239,
+		ValFlagNewIQType = 240,
+		ValValidationMessage = 241,
+		ValValidationResult = 242,
+		VarDqOutput1 = 243,
+		VarDqOutputALL = 244,
+		VarHysteresis = 245,
+		VarHysteresisHex = 246,
+		VarNumericFormat = 247,
+		VarNumericFormatHex = 248,
+		VarOnDelay = 249,
+		VarOperationTimeAllModule = 250,
+		VarOperationTimeOneModule = 251,
+		VarPdBitfield = 252,
+		VarPdBitfield1 = 253,
+		VarPdBitfield2 = 254,
+		VarPdBitfieldAnalog = 255,
+		VarSuppType = 256,
+		VarSwitchPointFlags1 = 257,
+		VarSwitchPointFlags2 = 258
 	}
 	#endregion
 

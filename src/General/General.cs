@@ -2,10 +2,7 @@ using System.Drawing.Drawing2D;
 
 using SELBERO.PF.OqtOmt;
 using SELBERO.PF.OqtOmt.Dtm;
-using SELBERO.PF.OqtOmt.FormUI;
-using SELBERO.PF.OqtOmt.LinkParameters;
 
-using TurckBanner.PACTware.BaseSDKControl.Controls.TextValued;
 
 namespace SELBERO.PF.OqtOmt.General
 {

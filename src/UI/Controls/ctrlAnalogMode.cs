@@ -14,10 +14,7 @@ using SELBERO.BaseUI;
 using SELBERO.BaseUI.GenericControl;
 using CWGenericSDKModule;
 
-using TRVIEWERLib;
 
-using Jigfdt;
-using fdt100;
 
 using SELBERO.PF.OqtOmt.General;
 

@@ -4,12 +4,10 @@ using System.Windows.Forms;
 
 using SELBERO.BaseUI;
 using SELBERO.BaseUI.GenericControl;
-using SELBERO.DTM.DeviceProject;
 using SELBERO.DTM.General;
 
 using SDKTYPELIBLib;
 
-using SELBERO.PF.BaseUi.Property;
 using SELBERO.PF.OqtOmt.Dtm;
 using SELBERO.PF.OqtOmt.UI.Controls;
 
