@@ -51,9 +51,29 @@ namespace Tests
         public Frame Connect(string sensorDevice)
         {
             Sensor = new SimulatedSensor(DataPath, sensorDevice, Port);
+            return Connect(Port);
+        }
+
+        public Frame Connect(IoLinkPort port)
+        {
+            Port = port;
+            Sensor = port.Sensor;
             Dtm.SetCommunication(Port);
             Dtm.GoOnline();
             return this;
+        }
+
+        /// <summary>
+        /// Waits up to two seconds for the cyclic readers to bring a condition about.
+        /// </summary>
+        public static void WaitFor(System.Func<bool> condition)
+        {
+            System.Diagnostics.Stopwatch watch = System.Diagnostics.Stopwatch.StartNew();
+            while (!condition() && watch.ElapsedMilliseconds < 2000)
+            {
+                System.Threading.Thread.Sleep(20);
+            }
+            Assert.True(condition());
         }
 
         public static string DataPath

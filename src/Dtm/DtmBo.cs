@@ -270,7 +270,7 @@ namespace SELBERO.PF.OqtOmt.Dtm
                 AddObjectInt((int)VAR.VarDeviceSerial, "-/-", "", PERSISTENT.Volatile,
                     true, null, enumReadOnlyHandling.ReadOnlyUI, false, false, "-/-");
                 AddObjectInt((int)VAR.VarDeviceProductName, "-/-", "", PERSISTENT.Volatile,
-                    true, null, enumReadOnlyHandling.ReadOnlyUI, false, false, "-/-");
+                    true, OnDeviceTypeConnectedChanged, enumReadOnlyHandling.ReadOnlyUI, false, false, "-/-");
 
                 AddObjectInt((int)VAR.VarFunctionTag, "-/-", "", PERSISTENT.Nonvolatile,
                     true, null, enumReadOnlyHandling.Parameter, false, true, null);
@@ -580,6 +580,15 @@ namespace SELBERO.PF.OqtOmt.Dtm
 
                 AddObjectInt((int)VAR.VarApplicationFW, "-/-", "", PERSISTENT.Volatile,
                     true, null, enumReadOnlyHandling.ReadOnlyUI, false, false, "-/-");
+
+                // The direct parameter page that IoLinkCmdIdParameter reads below.
+                foreach (VAR idParameter in new VAR[] { VAR.VarIOLinkVendorId, VAR.VarIOLinkVendorIdHex, VAR.VarIOLinkDeviceId,
+                    VAR.VarIOLinkDeviceIdHex, VAR.VarIOLinkProtocolVersion, VAR.VarIOLinkSIOSupport, VAR.VarIOLinkMinCylceTime,
+                    VAR.VarIOLinkMasterCylceTime, VAR.VarIOLinkDataInput, VAR.VarIOLinkDataOutput })
+                {
+                    AddObjectInt((int)idParameter, "-/-", "", PERSISTENT.Volatile,
+                        true, null, enumReadOnlyHandling.ReadOnlyUI, false, false, "-/-");
+                }
 
                 AddObjectInt((int)VAR.LabelIdParameter, "", "", PERSISTENT.Volatile);
               
