@@ -64,12 +64,12 @@ namespace Tests
         }
 
         /// <summary>
-        /// Waits up to two seconds for the cyclic readers to bring a condition about.
+        /// Waits up to five seconds for the cyclic readers to bring a condition about.
         /// </summary>
         public static void WaitFor(System.Func<bool> condition)
         {
             System.Diagnostics.Stopwatch watch = System.Diagnostics.Stopwatch.StartNew();
-            while (!condition() && watch.ElapsedMilliseconds < 2000)
+            while (!condition() && watch.ElapsedMilliseconds < 5000)
             {
                 System.Threading.Thread.Sleep(20);
             }

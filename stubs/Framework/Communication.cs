@@ -202,7 +202,8 @@ namespace SELBERO.DTM.Cmds
 
         internal void Start()
         {
-            m_Timer = new Timer(Tick, null, 0, Timeout.Infinite);
+            m_Timer = new Timer(Tick, null, Timeout.Infinite, Timeout.Infinite);
+            m_Timer.Change(0, Timeout.Infinite);
         }
 
         internal void Stop()
