@@ -438,7 +438,7 @@ namespace SELBERO.DTM.Printing
     }
 
     /// <summary>
-    /// A variable: its label, or the value of its label variable, and its value in the dataset named.
+    /// A variable: its label (or its label variable's) and its value in the dataset named.
     /// </summary>
     public class PrintVariable : PrintNode
     {
@@ -460,9 +460,8 @@ namespace SELBERO.DTM.Printing
             VariableDefinition def = bo.GetDefinition(bo.GetVariableId(m_Name));
             string value = def == null ? "" : Convert.ToString(bo.GetObject(m_DataSet, def.Id).Value, CultureInfo.InvariantCulture)
                 + (def.Unit == "" ? "" : " " + def.Unit);
-            string label = m_LabelVariable == "" ? bo.GetLangStringMsg(m_Name, "")
-                : bo.GetObject(DATASET.CLIENT, bo.GetVariableId(m_LabelVariable)).String;
-            sb.Append(' ', 2 * level).Append(label).Append(": ").AppendLine(value);
+            sb.Append(' ', 2 * level).Append(bo.GetLangStringMsg(m_LabelVariable == "" ? m_Name : m_LabelVariable, ""))
+                .Append(": ").AppendLine(value);
         }
     }
 }

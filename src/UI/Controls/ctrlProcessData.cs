@@ -132,7 +132,8 @@ namespace SELBERO.PF.OqtOmt.UI.Controls
 
         private void AddLabel(string variableName, Rectangle bounds, ContentAlignment alignment)
         {
-            Controls.Add(new BaseLabel { VariableName = variableName, Bounds = bounds, TextAlign = alignment, BackColor = Color.Transparent });
+            Controls.Add(new BaseLabel { VariableName = variableName, Bounds = bounds, TextAlign = alignment, BackColor = Color.Transparent,
+                UseCompatibleTextRendering = true });
         }
 
         protected override void OnPaint(PaintEventArgs e)
