@@ -72,7 +72,7 @@ namespace SELBERO.PF.OqtOmt.Dtm
             {
                 m_EventHistoryList.Add(_event);
             }
-            // VarEvents receives only the newest entry's serialization, not the whole log. The
+            // VarEventListHistory receives only the newest entry's serialization, not the whole log. The
             // full log is rebuilt newest-first only in OnActiveXChange.
             GetObject(CWBaseDefinitions.DATASET.CLIENT, (int)VAR.VarEventListHistory).Value = _event.Serialize();
         }
@@ -1107,7 +1107,7 @@ namespace SELBERO.PF.OqtOmt.Dtm
                             {
                                 m_EventHistoryList.Clear();
                             }
-                            // VarEvents is cleared together with the history so the log view does
+                            // VarEventListHistory is cleared together with the history so the log view does
                             // not show removed entries.
                             GetObject(CWBaseDefinitions.DATASET.CLIENT, (int)VAR.VarEventListHistory).Value = "";
                             break;
@@ -1230,7 +1230,7 @@ namespace SELBERO.PF.OqtOmt.Dtm
         {
             StringBuilder _sb = new StringBuilder();
             // History entries are added outside the lock because AddEventHistoryListItem takes
-            // m_LockObject itself. Each call also overwrites VarEvents with just that single
+            // m_LockObject itself. Each call also overwrites VarEventListHistory with just that single
             // entry.
             foreach (IoLinkEventData _event in e.EventList)
             {
@@ -1514,7 +1514,7 @@ namespace SELBERO.PF.OqtOmt.Dtm
                             {
                                 // The list is walked from the last index down so the newest entry
                                 // comes first. This replaces the single-entry text that
-                                // AddEventHistoryListItem left in VarEvents.
+                                // AddEventHistoryListItem left in VarEventListHistory.
                                 for (i = m_EventHistoryList.Count - 1; i >= 0; i--)
                                 {
                                     _sb.Append(m_EventHistoryList[i].Serialize());
