@@ -140,7 +140,7 @@ namespace IoLinkSimulation
         /// The distance the sensor measures, in mm; its user sets it.
         /// </summary>
         public float Measurement { get; set; }
-        public uint OperatingHours { get; set; }
+        public uint OperatingHours { get; private set; }
         public sbyte Temperature { get; set; }
         public byte[] ProcessDataOut { get; private set; }
 

@@ -44,7 +44,7 @@ namespace SELBERO.PROTOCOL.IOLINK.Cmds
 
         public virtual BaseTransactionInfo GetReadTransaction(string commRef, bool upload)
         {
-            return new IOLinkReadTransactionInfo { CommunicationReference = commRef, ReadIndex = Index, SubIndex = SubIndex, Cmd = this, Upload = upload };
+            return new IOLinkReadTransactionInfo { ReadIndex = Index, SubIndex = SubIndex, Cmd = this, Upload = upload };
         }
 
         /// <summary>
@@ -206,7 +206,7 @@ namespace SELBERO.PROTOCOL.IOLINK.Cmds
 
         public override BaseTransactionInfo GetReadTransaction(string commRef, bool upload)
         {
-            return new IOLinkReadProcessDataInfo { CommunicationReference = commRef, Direction = m_Direction, Cmd = this, Upload = upload };
+            return new IOLinkReadProcessDataInfo { Direction = m_Direction, Cmd = this, Upload = upload };
         }
 
         protected override byte[] Encode(object[] values) { return ToolFunctions.ConvertStringToByteArray(Convert.ToString(values[0])); }

@@ -46,18 +46,17 @@ namespace CWIoLinkCommunication
 
         public static IOLinkWriteTransactionInfo MakeWriteTransaction(string commRef, ushort index, byte subIndex, byte[] data)
         {
-            return new IOLinkWriteTransactionInfo { CommunicationReference = commRef, WriteIndex = index, SubIndex = subIndex, DataRequest = data };
+            return new IOLinkWriteTransactionInfo { WriteIndex = index, SubIndex = subIndex, DataRequest = data };
         }
     }
 
     public class IOLinkWriteOutputProcessDataInfo : BaseTransactionInfo
     {
-        public bool Valid;
         public byte[] DataRequest;
 
         public static IOLinkWriteOutputProcessDataInfo MakeWriteTransaction(string commRef, bool valid, byte[] data)
         {
-            return new IOLinkWriteOutputProcessDataInfo { CommunicationReference = commRef, Valid = valid, DataRequest = data };
+            return new IOLinkWriteOutputProcessDataInfo { DataRequest = data };
         }
     }
 }

@@ -39,7 +39,6 @@ namespace CWGenericBase
     public class BaseTransactionInfo
     {
         public ERROR_CODE CommError = ERROR_CODE.ECNONE;
-        public string CommunicationReference;
     }
 
     /// <summary>
