@@ -18,7 +18,7 @@ namespace OqtOmtFrame
     class FrameForm : Form, IFdtDialog
     {
         private readonly IoLinkPort m_Port = new IoLinkPort("IO-Link port 1");
-        private readonly SimulatedSensor m_Sensor;
+        private SimulatedSensor m_Sensor;
         private readonly Panel m_Content = new Panel { Dock = DockStyle.Fill, AutoScroll = true };
         private OqtOmtDtm m_Dtm;
         private double m_Phase;
@@ -49,9 +49,8 @@ namespace OqtOmtFrame
             Controls.Add(menu);
             MainMenuStrip = menu;
 
-            m_Sensor = new SimulatedSensor(DataPath, deviceName, m_Port);
             OqtOmtDtm dtm = new OqtOmtDtm();
-            if (!Start(dtm, d => d.InitNew(deviceName)))
+            if (!Start(dtm, d => d.InitNew(deviceName) && PlugIn(deviceName)))
             {
                 MessageBox.Show("The device description has no device " + deviceName + ".");
                 Environment.Exit(1);
@@ -121,6 +120,15 @@ namespace OqtOmtFrame
             m_Dtm.AttachDisplay(measurementPage);
             m_Content.Controls.Add(page);
             m_Content.Controls.Add(measurementPage);
+            return true;
+        }
+
+        /// <summary>
+        /// Plugs the simulated sensor of the device named into the port, once the DTM knows that device.
+        /// </summary>
+        private bool PlugIn(string deviceName)
+        {
+            m_Sensor = new SimulatedSensor(DataPath, deviceName, m_Port);
             return true;
         }
 

@@ -60,6 +60,7 @@ namespace Tests
             string analog = new Frame("OMT-Analog").Dtm.Print();
             Assert.Contains("\n    Analog output\n      Analog set point 1: 30 mm\n", analog.Replace("\r", ""));
             Assert.Contains("  Sensor information\n", analog.Replace("\r", ""));
+            Assert.Contains("\n      Operation hours: -/- h\n", analog.Replace("\r", ""));
             Assert.DoesNotContain("Analog output", new Frame("OMT-Switch").Dtm.Print());
         }
 

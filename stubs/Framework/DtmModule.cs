@@ -438,21 +438,22 @@ namespace SELBERO.DTM.Printing
     }
 
     /// <summary>
-    /// A variable: its label (or its label variable's) and its value in the dataset named.
+    /// A variable: its label and its value in the dataset named.
     /// </summary>
     public class PrintVariable : PrintNode
     {
         private readonly DATASET m_DataSet;
-        private readonly string m_LabelVariable;
 
         public PrintVariable(Tracer tracer, string name) : this(tracer, name, DATASET.CLIENT, "")
         {
         }
 
+        /// <summary>
+        /// The last argument is accepted and not interpreted: no caller needs it.
+        /// </summary>
         public PrintVariable(Tracer tracer, string name, DATASET dataSet, string labelVariable) : base(tracer, name)
         {
             m_DataSet = dataSet;
-            m_LabelVariable = labelVariable;
         }
 
         internal override void Render(IoLinkBaseBo bo, StringBuilder sb, int level)
@@ -460,7 +461,7 @@ namespace SELBERO.DTM.Printing
             VariableDefinition def = bo.GetDefinition(bo.GetVariableId(m_Name));
             string value = def == null ? "" : Convert.ToString(bo.GetObject(m_DataSet, def.Id).Value, CultureInfo.InvariantCulture)
                 + (def.Unit == "" ? "" : " " + def.Unit);
-            sb.Append(' ', 2 * level).Append(bo.GetLangStringMsg(m_LabelVariable == "" ? m_Name : m_LabelVariable, ""))
+            sb.Append(' ', 2 * level).Append(bo.GetLangStringMsg(m_Name, ""))
                 .Append(": ").AppendLine(value);
         }
     }
