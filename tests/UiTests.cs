@@ -129,6 +129,11 @@ namespace Tests
             Assert.Equal(410, mode.GetPosition(250, area));
             Assert.Equal(10, mode.GetPosition(-5, area));
 
+            // A window whose second set point lies above the range keeps the clamped values when swapped.
+            mode.SetSetPoint2(300);
+            Assert.Equal(410, mode.GetXPosition(enumSwitchXPoint.SetPoint1, area, true));
+            Assert.Equal(110, mode.GetXPosition(enumSwitchXPoint.SetPoint2, area, true));
+
             mode.SetMeasurementRange(0, 0);
             Assert.Equal(210, mode.GetPosition(50, area));
         }

@@ -807,7 +807,7 @@ namespace SELBERO.PF.OqtOmt.UI.Controls
           else if (iVariable == m_MeasurementOffsetId)
           {
               // Vilken typ av värde det ska vara beror på typen av variabeln
-              m_MeasurementOffset = Convert.ToInt32(newValue);
+              m_MeasurementOffset = Convert.ToSingle(newValue);
               invalidate = true;
           }
           break;
@@ -921,8 +921,9 @@ namespace SELBERO.PF.OqtOmt.UI.Controls
       // Om normalized är sant ska SetPoint1 vara större än SetPoint2
       if (normalized && setpoint2 > setpoint1)
       {
-        setpoint1 = m_SetPoint2;
-        setpoint2 = m_SetPoint1;
+        float swap = setpoint1;
+        setpoint1 = setpoint2;
+        setpoint2 = swap;
       }
 
 
@@ -1004,7 +1005,7 @@ namespace SELBERO.PF.OqtOmt.UI.Controls
           {
               float oldsize = m_Font.Size;
               m_Font.Dispose();
-              m_Font = new Font(Font.FontFamily, oldsize - 0.25f, FontStyle.Bold);
+              m_Font = new Font("Arial", oldsize - 0.25f, FontStyle.Bold);
               size = gr.MeasureString("0", m_Font);
               k++;
           }

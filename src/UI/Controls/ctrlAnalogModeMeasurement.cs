@@ -899,7 +899,10 @@ namespace SELBERO.PF.OqtOmt.UI.Controls
             brush.Dispose(); brush = null;
             // The bars are clipped to the rounded background so they do not spill over its
             // corners.
-            gr.Clip = new Region(clsExtendedGraphics.GetRoundedRect(new RectangleF(meaurementarea.X, halfPenWidth, meaurementarea.Width, meaurementarea.Height), CRADIUS));
+            using (Region rounded = new Region(clsExtendedGraphics.GetRoundedRect(new RectangleF(meaurementarea.X, halfPenWidth, meaurementarea.Width, meaurementarea.Height), CRADIUS)))
+            {
+                gr.Clip = rounded;
+            }
 
             if (fSwitchMode != null)
             {
@@ -963,6 +966,9 @@ namespace SELBERO.PF.OqtOmt.UI.Controls
                 disabled.Dispose(); disabled = null;
                 pen.Dispose(); pen = null;
             }
+            // Without a switch mode the clip is restored here, before the frame is drawn.
+            gr.Clip = clip;
+            clip.Dispose();
 
 
 
@@ -1152,9 +1158,9 @@ namespace SELBERO.PF.OqtOmt.UI.Controls
                         }
                         else if (iVariable == this.m_MeasurementOffsetId)
                         {
-                            // The measurement offset is converted to an integer and always
-                            // triggers a repaint, even when unchanged.
-                            this.m_MeasurementOffset = System.Convert.ToInt32(newValue); update = true;
+                            // The measurement offset always triggers a repaint, even when
+                            // unchanged.
+                            this.m_MeasurementOffset = System.Convert.ToSingle(newValue); update = true;
                         }
                     }
                     break;
