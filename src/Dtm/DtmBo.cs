@@ -201,33 +201,33 @@ namespace SELBERO.PF.OqtOmt.Dtm
             {
                 Tracer.TraceIn();
                 // This assumes the descriptor list returns OQTDeviceDescriptor instances. A
-                // different type makes ekekDevDesc null, and the first dereference throws into the
+                // different type makes oqtDevDesc null, and the first dereference throws into the
                 // catch, leaving initialization incomplete.
-                OQTDeviceDescriptor ekekDevDesc = devdesc as OQTDeviceDescriptor;
+                OQTDeviceDescriptor oqtDevDesc = devdesc as OQTDeviceDescriptor;
                 CWGenericDataType enumSwHandler = null;
 
                 bool IsSwitch = true;
-                m_IOLinkVendorId1 = ekekDevDesc.IoLinkVendorId1;
-                m_IOLinkVendorId2 = ekekDevDesc.IoLinkVendorId2;
-                m_IOLinkDeviceId1 = ekekDevDesc.IoLinkDeviceId1;
-                m_IOLinkDeviceId2 = ekekDevDesc.IoLinkDeviceId2;
-                m_IOLinkDeviceId3 = ekekDevDesc.IoLinkDeviceId3;
-                m_RangeMax = ekekDevDesc.RangeMax;
-                m_RangeMin = ekekDevDesc.RangeMin;
-                m_OutputType = ekekDevDesc.OutputType;
+                m_IOLinkVendorId1 = oqtDevDesc.IoLinkVendorId1;
+                m_IOLinkVendorId2 = oqtDevDesc.IoLinkVendorId2;
+                m_IOLinkDeviceId1 = oqtDevDesc.IoLinkDeviceId1;
+                m_IOLinkDeviceId2 = oqtDevDesc.IoLinkDeviceId2;
+                m_IOLinkDeviceId3 = oqtDevDesc.IoLinkDeviceId3;
+                m_RangeMax = oqtDevDesc.RangeMax;
+                m_RangeMin = oqtDevDesc.RangeMin;
+                m_OutputType = oqtDevDesc.OutputType;
 
                 AddObjectInt((int)VAR.VarDeviceName, devdesc.DeviceName, "", PERSISTENT.Volatile,
                     true, null, enumReadOnlyHandling.ReadOnlyUI, false);
                 AddObjectInt((int)VAR.PictureDeviceLogo, devdesc.DevicePicture, "", PERSISTENT.Volatile);
                 AddObjectInt((int)VAR.DeviceIOLinkIcon, Path.Combine(DataPath, "IOLINK.PNG"), "", PERSISTENT.Volatile);
 
-                AddObjectInt((int)VAR.VarRangeMax, ekekDevDesc.RangeMax, "", PERSISTENT.Volatile);
-                AddObjectInt((int)VAR.VarRangeMin, ekekDevDesc.RangeMin, "", PERSISTENT.Volatile);
-                AddObjectInt((int)VAR.VarSPOffsetMax, ekekDevDesc.SPOffsetMax, "", PERSISTENT.Volatile);
-                AddObjectInt((int)VAR.VarSPOffsetMin, ekekDevDesc.SPOffsetMin, "", PERSISTENT.Volatile);
-                AddObjectInt((int)VAR.VarResolutionFactor, ekekDevDesc.ResolutionFactor, "", PERSISTENT.Volatile);
-                AddObjectInt((int)VAR.VarDeviceType, ekekDevDesc.DeviceType, "", PERSISTENT.Volatile);
-                AddObjectInt((int)VAR.VarOutputKind, ekekDevDesc.OutputType.ToString(), "", PERSISTENT.Volatile);
+                AddObjectInt((int)VAR.VarRangeMax, oqtDevDesc.RangeMax, "", PERSISTENT.Volatile);
+                AddObjectInt((int)VAR.VarRangeMin, oqtDevDesc.RangeMin, "", PERSISTENT.Volatile);
+                AddObjectInt((int)VAR.VarSPOffsetMax, oqtDevDesc.SPOffsetMax, "", PERSISTENT.Volatile);
+                AddObjectInt((int)VAR.VarSPOffsetMin, oqtDevDesc.SPOffsetMin, "", PERSISTENT.Volatile);
+                AddObjectInt((int)VAR.VarResolutionFactor, oqtDevDesc.ResolutionFactor, "", PERSISTENT.Volatile);
+                AddObjectInt((int)VAR.VarDeviceType, oqtDevDesc.DeviceType, "", PERSISTENT.Volatile);
+                AddObjectInt((int)VAR.VarOutputKind, oqtDevDesc.OutputType.ToString(), "", PERSISTENT.Volatile);
 
                 AddObjectInt((int)VAR.CmdUploadSingleValue, "", "", PERSISTENT.Nonvolatile,
                     true, null, enumReadOnlyHandling.Parameter, false, false, null, enumExtensionVariable.NoExport);
@@ -287,7 +287,7 @@ namespace SELBERO.PF.OqtOmt.Dtm
                 // The analog output variables and commands exist only for analog devices. Any code
                 // touching them, such as OnAnalogModeChanged or the analog teach cases, must only
                 // run for that output kind.
-                if (ekekDevDesc.OutputType == enumOutputKind.Analog)
+                if (oqtDevDesc.OutputType == enumOutputKind.Analog)
                 {
                     AddObjectInt((int)VAR.MenuParameterAnalogOutput, "", "", PERSISTENT.Volatile);
 
@@ -300,10 +300,10 @@ namespace SELBERO.PF.OqtOmt.Dtm
                     AddObjectInt((int)VAR.VarAnalogMode, 0, "", PERSISTENT.Nonvolatile,
                      true, OnAnalogModeChanged, enumReadOnlyHandling.Parameter, true, true, -1);
 
-                    AddObjectInt((int)VAR.VarSetPointAnalog1, (float)ekekDevDesc.RangeMin, "mm", PERSISTENT.Nonvolatile,
+                    AddObjectInt((int)VAR.VarSetPointAnalog1, (float)oqtDevDesc.RangeMin, "mm", PERSISTENT.Nonvolatile,
                       true, null, enumReadOnlyHandling.Parameter, true, true, 0);
 
-                    AddObjectInt((int)VAR.VarSetPointAnalog2, (float)ekekDevDesc.RangeMin, "mm", PERSISTENT.Nonvolatile,
+                    AddObjectInt((int)VAR.VarSetPointAnalog2, (float)oqtDevDesc.RangeMin, "mm", PERSISTENT.Nonvolatile,
                       true, null, enumReadOnlyHandling.Parameter, true, true, 0);
 
                     AddObjectInt((int)VAR.VarAnalogOutputType, 7, "", PERSISTENT.Nonvolatile,
@@ -326,7 +326,7 @@ namespace SELBERO.PF.OqtOmt.Dtm
 
                 // OMT devices allow switch modes 0–3 and 128. Other device types additionally
                 // allow 129 and 130. The same split applies to switch point 2 below.
-                if (ekekDevDesc.DeviceType == "OMT")
+                if (oqtDevDesc.DeviceType == "OMT")
                 {
                     enumSwHandler.SetValidEnums(new int[] { 0, 1, 2, 3, 128 });
                 }
@@ -335,10 +335,10 @@ namespace SELBERO.PF.OqtOmt.Dtm
                     enumSwHandler.SetValidEnums(new int[] { 0, 1, 2, 3, 128, 129, 130 });
                 }
                 
-                AddObjectInt((int)VAR.VarSetPoint11, (float)ekekDevDesc.RangeMin, "mm", PERSISTENT.Nonvolatile,
+                AddObjectInt((int)VAR.VarSetPoint11, (float)oqtDevDesc.RangeMin, "mm", PERSISTENT.Nonvolatile,
                     true, null, enumReadOnlyHandling.Parameter, true, true, 0);
 
-                AddObjectInt((int)VAR.VarSetPoint21, (float)ekekDevDesc.RangeMin, "mm", PERSISTENT.Nonvolatile,
+                AddObjectInt((int)VAR.VarSetPoint21, (float)oqtDevDesc.RangeMin, "mm", PERSISTENT.Nonvolatile,
                     true, null, enumReadOnlyHandling.Parameter, true, true, 0);
 
                 AddObjectInt((int)VAR.VarPolarity1, 0, "", PERSISTENT.Nonvolatile,
@@ -358,7 +358,7 @@ namespace SELBERO.PF.OqtOmt.Dtm
                     true, OnSwitchModeChanged, enumReadOnlyHandling.Parameter,
                     true, true, -1);
 
-                if (ekekDevDesc.DeviceType == "OMT")
+                if (oqtDevDesc.DeviceType == "OMT")
                 {
                     enumSwHandler.SetValidEnums(new int[] { 0, 1, 2, 3, 128 });
                 }
@@ -366,10 +366,10 @@ namespace SELBERO.PF.OqtOmt.Dtm
                 {
                     enumSwHandler.SetValidEnums(new int[] { 0, 1, 2, 3, 128, 129, 130 });
                 }
-                AddObjectInt((int)VAR.VarSetPoint12, (float)ekekDevDesc.RangeMin, "mm", PERSISTENT.Nonvolatile,
+                AddObjectInt((int)VAR.VarSetPoint12, (float)oqtDevDesc.RangeMin, "mm", PERSISTENT.Nonvolatile,
                     true, null, enumReadOnlyHandling.Parameter, true, true, 0);
 
-                AddObjectInt((int)VAR.VarSetPoint22, (float)ekekDevDesc.RangeMin, "mm", PERSISTENT.Nonvolatile,
+                AddObjectInt((int)VAR.VarSetPoint22, (float)oqtDevDesc.RangeMin, "mm", PERSISTENT.Nonvolatile,
                     true, null, enumReadOnlyHandling.Parameter, true, true, 0);
 
                 AddObjectInt((int)VAR.VarPolarity2, 0, "", PERSISTENT.Nonvolatile,
@@ -414,22 +414,22 @@ namespace SELBERO.PF.OqtOmt.Dtm
                 // Measurement offset is enabled only for OMT, and its Validity is additionally set
                 // to false right after creation.
                 AddObjectInt((int)VAR.VarMeasurementOffset, 0.0f, "mm", PERSISTENT.Nonvolatile,
-                    ekekDevDesc.DeviceType == "OMT", null, true).Validity = false;
+                    oqtDevDesc.DeviceType == "OMT", null, true).Validity = false;
 
                 // Exactly one of the two averaging variables is enabled, depending on DeviceType.
                 // Both map to index 97 below, and only the matching one gets the command.
                 AddObjectInt((int)VAR.VarSignalFilterAveraging, 0, "", PERSISTENT.Nonvolatile,
-                    ekekDevDesc.DeviceType == "OMT", null, true);
+                    oqtDevDesc.DeviceType == "OMT", null, true);
 
                 AddObjectInt((int)VAR.VarSignalFilterAveragingOQT, 0, "", PERSISTENT.Nonvolatile,
-                    ekekDevDesc.DeviceType != "OMT", null, true);
+                    oqtDevDesc.DeviceType != "OMT", null, true);
 
                 AddObjectInt((int)VAR.LabelIOConfiguration, "", "", PERSISTENT.Volatile);
 
                 // IQ type, output function and the new-IQ-type flag are enabled only for
                 // switch-output devices. Input function always starts disabled, and
                 // OnIQTypeChanged toggles it.
-                IsSwitch = ekekDevDesc.OutputType == enumOutputKind.Switch;
+                IsSwitch = oqtDevDesc.OutputType == enumOutputKind.Switch;
 
                 AddObjectInt((int)VAR.ValFlagNewIQType, 0, "", PERSISTENT.Volatile,
                     IsSwitch, null);
@@ -634,7 +634,7 @@ namespace SELBERO.PF.OqtOmt.Dtm
                 // Bulk data read from index 237 fills the live measurement, operation-hour words,
                 // temperature and DI events every 100 ms. The resolution factor is passed in to
                 // scale the raw measurement.
-                cmd1 = new IoLinkCmdBulkData(this, 237, ekekDevDesc.ResolutionFactor,
+                cmd1 = new IoLinkCmdBulkData(this, 237, oqtDevDesc.ResolutionFactor,
                     (byte)VAR.VarDistance, (byte)VAR.VarDistanceText,
                     (byte)VAR.VarOperationHoursLowWord, (byte)VAR.VarOperationHoursHighWord,
                     (byte)VAR.VarTemperatureMin, (byte)VAR.VarTemperatureMax,
@@ -664,24 +664,24 @@ namespace SELBERO.PF.OqtOmt.Dtm
                 AddCmd(new IoLinkCmdString(this, 19, (byte)VAR.VarDevicePartNumber), false, false, true);
                 AddCmd(new IoLinkCmdString(this, 21, (byte)VAR.VarDeviceSerial), false, false, true);
 
-                if (ekekDevDesc.OutputType == enumOutputKind.Analog)
+                if (oqtDevDesc.OutputType == enumOutputKind.Analog)
                 {
                     // Analog set points reuse the switching-signal parameter layout at index 72,
                     // scaled by the same resolution factor as the switch set points.
-                    AddCmd(new IoLinkCmdSwitchingSignalParameter(this, 72, ekekDevDesc.ResolutionFactor, (byte)VAR.VarSetPointAnalog1, (byte)VAR.VarSetPointAnalog2), true, true, true);
+                    AddCmd(new IoLinkCmdSwitchingSignalParameter(this, 72, oqtDevDesc.ResolutionFactor, (byte)VAR.VarSetPointAnalog1, (byte)VAR.VarSetPointAnalog2), true, true, true);
                     AddCmd(new IoLinkCmdAnalogSignalConfiguration(this,73,(byte)VAR.VarAnalogMode, (byte)VAR.VarSubstitutedValues), true, true, true);
                 }
 
-                AddCmd(new IoLinkCmdSwitchingSignalParameter(this, 60, ekekDevDesc.ResolutionFactor, (byte)VAR.VarSetPoint11, (byte)VAR.VarSetPoint21), true, true, true);
-                AddCmd(new IoLinkCmdSwitchingSignalParameter(this, 62, ekekDevDesc.ResolutionFactor, (byte)VAR.VarSetPoint12, (byte)VAR.VarSetPoint22), true, true, true);
+                AddCmd(new IoLinkCmdSwitchingSignalParameter(this, 60, oqtDevDesc.ResolutionFactor, (byte)VAR.VarSetPoint11, (byte)VAR.VarSetPoint21), true, true, true);
+                AddCmd(new IoLinkCmdSwitchingSignalParameter(this, 62, oqtDevDesc.ResolutionFactor, (byte)VAR.VarSetPoint12, (byte)VAR.VarSetPoint22), true, true, true);
                 AddCmd(new IoLinkCmdSwitchingSignalConfiguration(this, 61, (byte)VAR.VarPolarity1, (byte)VAR.VarSwitchMode1, (byte)VAR.VarHysteresis1), true, true, true);
                 AddCmd(new IoLinkCmdSwitchingSignalConfiguration(this, 63, (byte)VAR.VarPolarity2, (byte)VAR.VarSwitchMode2, (byte)VAR.VarHysteresis2), true, true, true);
-                AddCmd(new IoLinkCmdSwitchOffset(this, 66,ekekDevDesc.ResolutionFactor,(byte)VAR.VarSetPointOffset1), true,true,true);
-                AddCmd(new IoLinkCmdSwitchOffset(this, 67,ekekDevDesc.ResolutionFactor,(byte)VAR.VarSetPointOffset2), true,true,true);
+                AddCmd(new IoLinkCmdSwitchOffset(this, 66,oqtDevDesc.ResolutionFactor,(byte)VAR.VarSetPointOffset1), true,true,true);
+                AddCmd(new IoLinkCmdSwitchOffset(this, 67,oqtDevDesc.ResolutionFactor,(byte)VAR.VarSetPointOffset2), true,true,true);
                 AddCmd(new IoLinkCmdSwitchingSignalConfigurationExtended(this, 64,(byte)VAR.VarOffDelayTime1,(byte)VAR.VarOnDelayTime1,(byte)VAR.VarDelayMode1),true,true,true);
                 AddCmd(new IoLinkCmdSwitchingSignalConfigurationExtended(this, 65,(byte)VAR.VarOffDelayTime2,(byte)VAR.VarOnDelayTime2,(byte)VAR.VarDelayMode2),true,true,true);
 
-                if(ekekDevDesc.DeviceType == "OMT")       
+                if(oqtDevDesc.DeviceType == "OMT")       
                 { 
                 AddCmd(new IoLinkCmdByte(this, 97, (byte)VAR.VarSignalFilterAveraging), true, true, true);
                 }
@@ -692,7 +692,7 @@ namespace SELBERO.PF.OqtOmt.Dtm
 
                 AddCmd(new IoLinkCmdBitEnumerated1Byte(this, 0x68, (byte)VAR.BitfieldPRTime, (byte)VAR.BitfieldPRDataComplemented, -1, -1, -1, -1, -1, -1, false), true, true, true);
 
-                if (ekekDevDesc.OutputType == enumOutputKind.Analog)
+                if (oqtDevDesc.OutputType == enumOutputKind.Analog)
                 {
                     // Index 0x71 is bound to the analog output type on analog devices and to the
                     // IQ type on switch devices, so only one variable ever owns that index.
@@ -723,29 +723,29 @@ namespace SELBERO.PF.OqtOmt.Dtm
                 AddCmd(new IoLinkCmdString(this, 0x001A, (byte)VAR.VarLocationTag), true, true, true);
                 AddCmd(new IoLinkCmdString(this, 0x0018, (byte)VAR.VarApplicationTag), true, true, true);
 
-                cmd1 = new IoLinkCmdLong((this), 0x00E0, (byte)VAR.VarOperationHours);
+                cmd1 = new IoLinkCmdLong(this, 0x00E0, (byte)VAR.VarOperationHours);
                 AddCmd(cmd1, false, false, true);
                 AddCyclicDataReader(new CyclicCmdReader(DTMModule, cmd1, 60000));
 
-                cmd1 = new IoLinkCmdByte((this), 0x00E1, (byte)VAR.VarTemperatureIndication);
+                cmd1 = new IoLinkCmdByte(this, 0x00E1, (byte)VAR.VarTemperatureIndication);
                 AddCmd(cmd1, false, false, true);
                 AddCyclicDataReader(new CyclicCmdReader(DTMModule, cmd1, 1000));
 
-                cmd1 = new IoLinkCmdByte((this), 0x0024, (byte)VAR.VarDeviceStatus);
+                cmd1 = new IoLinkCmdByte(this, 0x0024, (byte)VAR.VarDeviceStatus);
                 AddCmd(cmd1, false, false, true);
                 AddCyclicDataReader(new CyclicCmdReader(DTMModule, cmd1, 1000));
 
-                AddCmd(new IoLinkCmdDeviceCharacteristics(this, 0xE8, ekekDevDesc.ResolutionFactor, (byte)VAR.VarSensingRangeMax, (byte)VAR.VarSensingRangeMin, (byte)VAR.VarAnalogOutputCurrent), false, false, true);
+                AddCmd(new IoLinkCmdDeviceCharacteristics(this, 0xE8, oqtDevDesc.ResolutionFactor, (byte)VAR.VarSensingRangeMax, (byte)VAR.VarSensingRangeMin, (byte)VAR.VarAnalogOutputCurrent), false, false, true);
 
-                cmd1 = new IoLinkCmdBitEnumerated1Byte((this), 0x00EE, (byte)VAR.VarSensorEvents, (byte)VAR.VarPRSensorEvents, -1, -1, -1, -1, -1, -1, false);
+                cmd1 = new IoLinkCmdBitEnumerated1Byte(this, 0x00EE, (byte)VAR.VarSensorEvents, (byte)VAR.VarPRSensorEvents, -1, -1, -1, -1, -1, -1, false);
                 AddCmd(cmd1, false, false, true);
                 AddCyclicDataReader(new CyclicCmdReader(DTMModule, cmd1, 500));
 
                 AddCmd(new IoLinkCmdBitEnumerated2Byte(this, 0x00EF, (byte)VAR.VarEventMearsurementInvalid, (byte)VAR.VarEventEmitterOff, (byte)VAR.VarBatteryAlert, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, false), false, false, true);
                 // These two string reads pass an extra byte argument of 0x16 and 0x17 along with
                 // 8, unlike the other string commands, which take one index.
-                AddCmd(new IoLinkCmdString(this, 8, (byte)0x16, (byte)VAR.VarBaseFW), false, false, true);
-                AddCmd(new IoLinkCmdString(this, 8, (byte)0x17, (byte)VAR.VarApplicationFW), false, false, true);
+                AddCmd(new IoLinkCmdString(this, 8, 0x16, (byte)VAR.VarBaseFW), false, false, true);
+                AddCmd(new IoLinkCmdString(this, 8, 0x17, (byte)VAR.VarApplicationFW), false, false, true);
                 AddCmd(new IoLinkCmdIdParameter(this, 0x00, 0x00B9, 0x00BA, 0x00BB, 0x00BC, 0x00BD, 0x00BF, 0x00C0, 0x00C2, 0x00C3, 0x00BE), false, false, true);
                    
                 // The print tree is built by reusing subSubMenu1. Each node must be attached with
@@ -824,7 +824,7 @@ namespace SELBERO.PF.OqtOmt.Dtm
                         subMenu1.AddSubNode(subSubMenu1);
 
                         // analog output
-                        if (ekekDevDesc.OutputType == enumOutputKind.Analog)
+                        if (oqtDevDesc.OutputType == enumOutputKind.Analog)
                         {
                             subSubMenu1 = new PrintMenu(Tracer, VAR.MenuParameterAnalogOutput.ToString());
                             subSubMenu1.AddSubNode(new PrintVariable(Tracer, VAR.VarSetPointAnalog1.ToString()));
@@ -914,17 +914,14 @@ namespace SELBERO.PF.OqtOmt.Dtm
         /// <returns></returns>
         public override bool WriteGUIValue(CWBaseDefinitions.DATASET enDataSet, int ObjectId, object Value)
 		{
-            bool WinProc = false;
-            string _temp = "";
+            bool handled = false;
 
             // The device-specific handling below only runs when the base class accepted the write.
             // Buttons trigger through that write even though their value does not change.
-            WinProc = base.WriteGUIValue(enDataSet, ObjectId, Value);
+            handled = base.WriteGUIValue(enDataSet, ObjectId, Value);
  
-			if (WinProc)
+			if (handled)
 			{
-                byte[] databytes;
-
                 switch (ObjectId)
                 {
                     case (int)VAR.ButtonUpload:
@@ -1056,16 +1053,11 @@ namespace SELBERO.PF.OqtOmt.Dtm
                     // Factory reset writes the single byte 130 to index 2, but only after the user
                     // answers Yes. Its result is handled in OnTransactionResponse.
                     case (int)VAR.ButtonRestoreFactorySettings:
-                        _temp = GetLangStringMsg("MsgRestoreFactorySettings", "");
-
-                        if(DTMModule.Dialog.FdtMessageBox(_temp, MSGBOXTYPE.MSGBOX_QUESTION, MSGBOXBTNGROUP.MSGBOXBTN_YESNO, MSGBOXBTN.MSGBOXBTN_NO) == MSGBOXBTN.MSGBOXBTN_YES)
+                        if(DTMModule.Dialog.FdtMessageBox(GetLangStringMsg("MsgRestoreFactorySettings", ""), MSGBOXTYPE.MSGBOX_QUESTION, MSGBOXBTNGROUP.MSGBOXBTN_YESNO, MSGBOXBTN.MSGBOXBTN_NO) == MSGBOXBTN.MSGBOXBTN_YES)
                         {
-                            databytes = new byte[1];
-                            databytes[0] = 130;
-
                             ((DtmComm)CommModule).TransactionRequest(IOLinkWriteTransactionInfo.MakeWriteTransaction(
-                                CommModule.CommunicationReference, (ushort)2, 
-                                0, databytes), this);
+                                CommModule.CommunicationReference, 2, 
+                                0, new byte[] { 130 }), this);
                         }
                         break;
                     // The UI string is converted to bytes and written as output process data
@@ -1114,11 +1106,11 @@ namespace SELBERO.PF.OqtOmt.Dtm
                         }
                 }
 			}
-			return WinProc;
+			return handled;
 		}
         public override void OnTransactionResponse(CWGenericBase.BaseTransactionInfo TInfo)
         {
-            bool WinProc = false;
+            bool handled = false;
 
             if (TInfo is IOLinkWriteTransactionInfo)
             {
@@ -1139,29 +1131,27 @@ namespace SELBERO.PF.OqtOmt.Dtm
                     else
                     {
                         // Failure
-                        string error1 = "";
-                        string error2 = "";
+                        string error = "";
                         // When the transport itself succeeded, the device's own error and
                         // additional codes are shown. Otherwise only the communication error name
                         // is shown, because the device codes were never received.
                         if (writetransaction.CommError == CWGenericBase.ERROR_CODE.ECNONE)
                         {
-                            error1 = "ErrorCode: " + writetransaction.IoLinkErrorCode.ToString() + " " +
+                            error = "ErrorCode: " + writetransaction.IoLinkErrorCode.ToString() + " " +
                                 "AdditionalCode: " + writetransaction.IoLinkAdditionalCode.ToString();
                         }
                         else
                         {
-                            error1 = writetransaction.CommError.ToString();
+                            error = writetransaction.CommError.ToString();
                         }
-                        error2 = GetLangStringMsg("MsgRestoreFactorySettingsFail", error1);
-                        DTMModule.Events.OnErrorMessage(error2);
+                        DTMModule.Events.OnErrorMessage(GetLangStringMsg("MsgRestoreFactorySettingsFail", error));
                     }
                 }
             }
 
-            // WinProc is never set to true here, so the base class always sees every response,
+            // handled is never set to true here, so the base class always sees every response,
             // including the factory-reset one handled above.
-            if (!WinProc)
+            if (!handled)
             {
                 base.OnTransactionResponse(TInfo);
             }
@@ -1176,7 +1166,7 @@ namespace SELBERO.PF.OqtOmt.Dtm
         /// <param name="dict"></param>
         public override void LoadPersistentData(System.Collections.Hashtable dict)
         {
-            base.LoadPersistentData((System.Collections.Hashtable)dict);         
+            base.LoadPersistentData(dict);         
             // Loaded values do not raise the change handlers, so the read-only handling is
             // reapplied here.
             UpdateHandling();
