@@ -943,18 +943,18 @@ namespace SELBERO.PF.OqtOmt.UI.Controls
           // Offsets are scaled by measurementrangemax only, not by (max - min), so a nonzero
           // minimum shifts set points rather than rescaling them. Example: range 0..200, width
           // 400, set point 50 gives X + 100.
-          result = drawarea.X + (int)((setpoint1 - (float)m_SetPointOffset) * (float)drawarea.Width / measurementrangemax);
+          result = drawarea.X + (int)((setpoint1 - m_SetPointOffset) * drawarea.Width / measurementrangemax);
           break;
         case enumSwitchXPoint.SetPoint1:
           // Set point 1 is placed proportionally across the width. Example: max 100, width 300,
           // set point 1 = 40 plus a measurement offset of 0 gives drawarea.X + 120.
-          result = drawarea.X + (int)(setpoint1 * (float)drawarea.Width / measurementrangemax);
+          result = drawarea.X + (int)(setpoint1 * drawarea.Width / measurementrangemax);
           break;
         case enumSwitchXPoint.SetPoint1PostOffset:
-          result = drawarea.X + (int)((setpoint1 + (float)m_SetPointOffset) * (float)drawarea.Width / measurementrangemax);
+          result = drawarea.X + (int)((setpoint1 + m_SetPointOffset) * drawarea.Width / measurementrangemax);
           break;
         case enumSwitchXPoint.SetPoint2:
-          result = drawarea.X + (int)(setpoint2 * (float)drawarea.Width / measurementrangemax);
+          result = drawarea.X + (int)(setpoint2 * drawarea.Width / measurementrangemax);
           break;
       }
 
@@ -982,7 +982,7 @@ namespace SELBERO.PF.OqtOmt.UI.Controls
             position = measurementrangemax;
         }
 
-        result = drawarea.X + (int)(position * (float)drawarea.Width / measurementrangemax);
+        result = drawarea.X + (int)(position * drawarea.Width / measurementrangemax);
         return result;
     }
 

@@ -102,7 +102,7 @@ namespace SELBERO.PF.OqtOmt.UI.Controls
         /// <summary>
         /// Mouse position at button press. Drag offsets are measured from this position.
         /// </summary>
-        private Point m_MousDownPosition = Point.Empty;
+        private Point m_MouseDownPosition = Point.Empty;
         private float m_MouseDownSetPosition = 0.0f;
         private ctrlAnalogMode ctrlAnalogMode;
 
@@ -722,7 +722,7 @@ namespace SELBERO.PF.OqtOmt.UI.Controls
             brush = new SolidBrush(enabled ? this.m_ArrowColor : this.m_DisabledArrowColor);
             gr.FillPolygon(brush, pp.ToArray());
             brush.Dispose(); brush = null;
-            pen = new Pen(this.m_ArrowBorderColor, (float)this.m_ArrowBorderWidth);
+            pen = new Pen(this.m_ArrowBorderColor, this.m_ArrowBorderWidth);
             gr.DrawPolygon(pen, pp.ToArray());
             pen.Dispose(); pen = null;
         }
@@ -753,13 +753,13 @@ namespace SELBERO.PF.OqtOmt.UI.Controls
         /// </summary>
         protected override void OnMouseDown(MouseEventArgs e)
         {
-            var fSwitchMode = ctrlAnalogMode.SwitchMode;
-            m_MousDownPosition = new Point(e.X, e.Y);
+            SwitchMode switchmode = ctrlAnalogMode.SwitchMode;
+            m_MouseDownPosition = new Point(e.X, e.Y);
             m_MouseDownPoint = enumSwitchXPoint.Min;
 
-            if (fSwitchMode != null)
+            if (switchmode != null)
             {
-                if (fSwitchMode.SetPoint1Enabled)
+                if (switchmode.SetPoint1Enabled)
                 {
                     // Use small area around the Arrow
                     int xpos = ctrlAnalogMode.GetXPosition(enumSwitchXPoint.SetPoint1, m_DrawArea, false);
@@ -771,7 +771,7 @@ namespace SELBERO.PF.OqtOmt.UI.Controls
                     // from x 190 to 230.
                     Rectangle pos = new Rectangle(xpos - (height / 4),
                                                   m_DrawArea.Height + 2 * m_BorderWidth, height / 2, height);
-                    if (pos.Contains(m_MousDownPosition))
+                    if (pos.Contains(m_MouseDownPosition))
                     {
                         m_MouseDownPoint = enumSwitchXPoint.SetPoint1;
                         // The set point at press time is the base that every mouse move offsets
@@ -781,7 +781,7 @@ namespace SELBERO.PF.OqtOmt.UI.Controls
                 }
                 // The second arrow is tested only if the first one did not match, so where the two
                 // overlap the first set point wins.
-                if ((m_MouseDownPoint == enumSwitchXPoint.Min) && fSwitchMode.SetPoint2Enabled)
+                if ((m_MouseDownPoint == enumSwitchXPoint.Min) && switchmode.SetPoint2Enabled)
                 {
                     // Use small area around the Arrow
                     int xpos = ctrlAnalogMode.GetXPosition(enumSwitchXPoint.SetPoint2, m_DrawArea, false);
@@ -790,7 +790,7 @@ namespace SELBERO.PF.OqtOmt.UI.Controls
                     // the first, matching the y position used in OnPaint.
                     Rectangle pos = new Rectangle(xpos - (height / 4),
                                             2 * m_DrawArea.Height + 3 * m_BorderWidth, height / 2, height);
-                    if (pos.Contains(m_MousDownPosition))
+                    if (pos.Contains(m_MouseDownPosition))
                     {
                         m_MouseDownPoint = enumSwitchXPoint.SetPoint2;
                         m_MouseDownSetPosition = m_SetPoint2;
@@ -820,7 +820,7 @@ namespace SELBERO.PF.OqtOmt.UI.Controls
                         else if (e.X > (m_DrawArea.X + m_DrawArea.Width)) value = this.m_MeasurementRangeMax;
                         else
                         {
-                            float diff = e.X - m_MousDownPosition.X;
+                            float diff = e.X - m_MouseDownPosition.X;
                             value = m_MouseDownSetPosition + (diff / m_DrawArea.Width) * this.m_MeasurementRangeMax;
                         }
                         // The value is rounded to one decimal before it goes to the child control,
@@ -838,7 +838,7 @@ namespace SELBERO.PF.OqtOmt.UI.Controls
                     else if (e.X > (m_DrawArea.X + m_DrawArea.Width)) value = this.m_MeasurementRangeMax;
                     else
                     {
-                        float diff = e.X - m_MousDownPosition.X;
+                        float diff = e.X - m_MouseDownPosition.X;
                         value = m_MouseDownSetPosition + (diff / m_DrawArea.Width) * this.m_MeasurementRangeMax;
                     }
                     // Rounded to one decimal, like the first set point.
@@ -879,15 +879,15 @@ namespace SELBERO.PF.OqtOmt.UI.Controls
             Graphics gr = e.Graphics;
             Pen pen = null;
             Brush brush = null;
-            Rectangle meaurementarea = this.ctrlAnalogMode.GetMeasurementArea(gr);
-            SwitchMode fSwitchMode = ctrlAnalogMode.SwitchMode;
+            Rectangle measurementarea = this.ctrlAnalogMode.GetMeasurementArea(gr);
+            SwitchMode switchmode = ctrlAnalogMode.SwitchMode;
 
             // Save graphics clip
             Region clip = gr.Clip;
 
             // The draw area is stored only while painting, and the mouse handlers reuse the area
             // from the last paint for hit testing and scaling.
-            m_DrawArea = meaurementarea;
+            m_DrawArea = measurementarea;
             // The round rectangle starts half a border width down, so the top stroke of the frame
             // is not cut at y = 0. With a border width of 2 this offset is 1.
             int halfPenWidth = m_BorderWidth / 2;
@@ -895,74 +895,74 @@ namespace SELBERO.PF.OqtOmt.UI.Controls
 
             //draw background
             brush = new SolidBrush(this.m_FillColor);
-            clsExtendedGraphics.FillRoundRectangle(gr, brush, meaurementarea.X, halfPenWidth, meaurementarea.Width, meaurementarea.Height, CRADIUS);
+            clsExtendedGraphics.FillRoundRectangle(gr, brush, measurementarea.X, halfPenWidth, measurementarea.Width, measurementarea.Height, CRADIUS);
             brush.Dispose(); brush = null;
             // The bars are clipped to the rounded background so they do not spill over its
             // corners.
-            using (Region rounded = new Region(clsExtendedGraphics.GetRoundedRect(new RectangleF(meaurementarea.X, halfPenWidth, meaurementarea.Width, meaurementarea.Height), CRADIUS)))
+            using (Region rounded = new Region(clsExtendedGraphics.GetRoundedRect(new RectangleF(measurementarea.X, halfPenWidth, measurementarea.Width, measurementarea.Height), CRADIUS)))
             {
                 gr.Clip = rounded;
             }
 
-            if (fSwitchMode != null)
+            if (switchmode != null)
             {
                 int leftpos = 0;
                 int rightpos = 0;
-                switch (fSwitchMode.Mode)
+                switch (switchmode.Mode)
                 {
                     // Mode 1 fills from the left edge up to the first set point.
-                    case 1: //lower limit range, GreenBar Left from Value Line
+                    case SwitchModeFactory.ONE_SWITCHING_POINT: //lower limit range, GreenBar Left from Value Line
                         this.DrawBar(gr, m_GreenBarColor,
-                              meaurementarea.X, this.ctrlAnalogMode.GetXPosition(enumSwitchXPoint.SetPoint1, meaurementarea, false), halfPenWidth, meaurementarea.Height, meaurementarea);
+                              measurementarea.X, this.ctrlAnalogMode.GetXPosition(enumSwitchXPoint.SetPoint1, measurementarea, false), halfPenWidth, measurementarea.Height, measurementarea);
                         break;
                     // Modes 2 and 3 fill the band between the second and the first set point. Both
                     // positions are asked for with the flag set to true, unlike the lines and
                     // arrows, which pass false.
-                    case 2:  //band between the two Value Lines
-                    case 3:
-                        leftpos = ctrlAnalogMode.GetXPosition(enumSwitchXPoint.SetPoint2, meaurementarea, true);
-                        rightpos = ctrlAnalogMode.GetXPosition(enumSwitchXPoint.SetPoint1, meaurementarea, true);
+                    case SwitchModeFactory.TEACH_IN_WINDOW_NORMAL_SWITCHING:  //band between the two Value Lines
+                    case SwitchModeFactory.TEACH_IN_WINDOW_INVERTED_SWITCHING:
+                        leftpos = ctrlAnalogMode.GetXPosition(enumSwitchXPoint.SetPoint2, measurementarea, true);
+                        rightpos = ctrlAnalogMode.GetXPosition(enumSwitchXPoint.SetPoint1, measurementarea, true);
                         this.DrawBar(gr, m_GreenBarColor,
-                          leftpos, rightpos, halfPenWidth, meaurementarea.Height, meaurementarea);
+                          leftpos, rightpos, halfPenWidth, measurementarea.Height, measurementarea);
                         break;
                }
 
                 // Remove clipping -> Barlines will be drawn to right edge
                 gr.Clip = clip;
                 // Draw dashed static lines (scale)
-                Pen disabled = new Pen(this.m_DisabledLineColor, (float)this.m_LineWidth);
+                Pen disabled = new Pen(this.m_DisabledLineColor, this.m_LineWidth);
                 disabled.DashStyle = System.Drawing.Drawing2D.DashStyle.Dot;
-                pen = new Pen(this.m_LineColor, (float)this.m_LineWidth);
+                pen = new Pen(this.m_LineColor, this.m_LineWidth);
                 pen.DashStyle = System.Drawing.Drawing2D.DashStyle.Dot;
                 // Lines for the points listed by the switch mode run the full control height.
-                foreach (enumSwitchXPoint point in fSwitchMode.LineList)
+                foreach (enumSwitchXPoint point in switchmode.LineList)
                 {
-                    xpos1 = this.ctrlAnalogMode.GetXPosition(point, meaurementarea, false);
+                    xpos1 = this.ctrlAnalogMode.GetXPosition(point, measurementarea, false);
                     gr.DrawLine(pen, xpos1, 0, xpos1, this.Height);
                 }
 
                 // A set point that is not in the line list gets a dimmed line that stops at its
                 // own arrow row: the first set point at one draw area height and the second at
                 // two.
-                if (!fSwitchMode.LineList.Contains(enumSwitchXPoint.SetPoint1))
+                if (!switchmode.LineList.Contains(enumSwitchXPoint.SetPoint1))
                 {
-                    xpos1 = ctrlAnalogMode.GetXPosition(enumSwitchXPoint.SetPoint1, meaurementarea, false);
-                    gr.DrawLine(disabled, xpos1, 0, xpos1, meaurementarea.Height);
+                    xpos1 = ctrlAnalogMode.GetXPosition(enumSwitchXPoint.SetPoint1, measurementarea, false);
+                    gr.DrawLine(disabled, xpos1, 0, xpos1, measurementarea.Height);
                 }
-                if (!fSwitchMode.LineList.Contains(enumSwitchXPoint.SetPoint2))
+                if (!switchmode.LineList.Contains(enumSwitchXPoint.SetPoint2))
                 {
-                    xpos2 = ctrlAnalogMode.GetXPosition(enumSwitchXPoint.SetPoint2, meaurementarea, false);
-                    gr.DrawLine(disabled, xpos2, 0, xpos2, 2 * meaurementarea.Height);
+                    xpos2 = ctrlAnalogMode.GetXPosition(enumSwitchXPoint.SetPoint2, measurementarea, false);
+                    gr.DrawLine(disabled, xpos2, 0, xpos2, 2 * measurementarea.Height);
                 }
                 // The arrows are drawn after the lines so they cover them. The first arrow row
                 // starts one draw area height plus two border widths down, the same row
                 // OnMouseDown tests.
                 this.DrawArrow(gr, m_Arrow,
-                   this.ctrlAnalogMode.GetXPosition(enumSwitchXPoint.SetPoint1, meaurementarea, false),
-                   meaurementarea.Height + (2 * m_BorderWidth), meaurementarea.Height, fSwitchMode.SetPoint1Enabled);
+                   this.ctrlAnalogMode.GetXPosition(enumSwitchXPoint.SetPoint1, measurementarea, false),
+                   measurementarea.Height + (2 * m_BorderWidth), measurementarea.Height, switchmode.SetPoint1Enabled);
                 this.DrawArrow(gr, m_Arrow,
-                   this.ctrlAnalogMode.GetXPosition(enumSwitchXPoint.SetPoint2, meaurementarea, false),
-                   (2 * meaurementarea.Height) + (3 * m_BorderWidth), meaurementarea.Height, fSwitchMode.SetPoint2Enabled);
+                   this.ctrlAnalogMode.GetXPosition(enumSwitchXPoint.SetPoint2, measurementarea, false),
+                   (2 * measurementarea.Height) + (3 * m_BorderWidth), measurementarea.Height, switchmode.SetPoint2Enabled);
                 disabled.Dispose(); disabled = null;
                 pen.Dispose(); pen = null;
             }
@@ -973,9 +973,9 @@ namespace SELBERO.PF.OqtOmt.UI.Controls
 
 
             // Draw Frame
-            pen = new Pen(this.m_BorderColor, (float)this.m_BorderWidth);
+            pen = new Pen(this.m_BorderColor, this.m_BorderWidth);
             // The frame is drawn after the bars and lines so it covers their ends at the border.
-            clsExtendedGraphics.DrawRoundRectangle(gr, pen, meaurementarea.X, halfPenWidth, meaurementarea.Width, meaurementarea.Height, CRADIUS);
+            clsExtendedGraphics.DrawRoundRectangle(gr, pen, measurementarea.X, halfPenWidth, measurementarea.Width, measurementarea.Height, CRADIUS);
             pen.Dispose(); pen = null;
 
 
@@ -984,10 +984,10 @@ namespace SELBERO.PF.OqtOmt.UI.Controls
             if (this.m_Online)
             {
                 // Draw measurement value line
-                int xpos = this.ctrlAnalogMode.GetPosition(this.m_Distance, meaurementarea);
-                using (Pen distancepen = new Pen(Color.Red, ( float)2.0))
+                int xpos = this.ctrlAnalogMode.GetPosition(this.m_Distance, measurementarea);
+                using (Pen distancepen = new Pen(Color.Red, 2.0f))
                 {
-                    gr.DrawLine(distancepen, xpos, 0, xpos, meaurementarea.Height);
+                    gr.DrawLine(distancepen, xpos, 0, xpos, measurementarea.Height);
                 }
             }
 
@@ -1137,7 +1137,7 @@ namespace SELBERO.PF.OqtOmt.UI.Controls
                             Single newv = System.Convert.ToSingle(newValue);
                             if (this.m_SetPoint2 != newv)
                             {
-                                this.m_SetPoint2 = System.Convert.ToSingle(newValue); update = true;
+                                this.m_SetPoint2 = newv; update = true;
                             }
                         }
                         else if (iVariable == this.m_PolarityId)
