@@ -6,7 +6,7 @@ using SELBERO.PF.OqtOmt.Dtm;
 
 namespace SELBERO.PF.OqtOmt.General
 {
-	#region RESET
+	#region switching curve points
 
 	/// <summary>
 	/// X positions of the switching-curve points, numbered left to right from Min to Max.
